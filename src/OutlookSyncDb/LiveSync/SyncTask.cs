@@ -28,12 +28,13 @@ namespace OutlookSyncDb.LiveSync
                 connection.Open();
                 using var command = new NpgsqlCommand("SELECT id, full_name, email FROM contacts", connection);
                 using var reader = command.ExecuteReader();
+                // The folder is read once, not once a row.
+                var existing = items.OfType<ContactItem>().ToLookup(item => item.User1);
                 var count = 0;
                 while (reader.Read())
                 {
                     var id = reader["id"].ToString();
-                    var contact = items.OfType<ContactItem>().FirstOrDefault(item => item.User1 == id)
-                        ?? (ContactItem)items.Add(OlItemType.olContactItem);
+                    var contact = existing[id].FirstOrDefault() ?? (ContactItem)items.Add(OlItemType.olContactItem);
                     contact.User1 = id;
                     contact.FullName = reader["full_name"] as string;
                     contact.Email1Address = reader["email"] as string;
