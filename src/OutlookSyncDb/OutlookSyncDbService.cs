@@ -110,14 +110,14 @@ namespace OutlookSyncDb
                 // Only parts created in OnStart are resumed; enabling a flag while paused creates
                 // nothing new.
                 if (webserver != null && AppSettings.Default.ServiceSettings.RemoteStartActivated)
-    {
-    webserver.Listen();
+                {
+                    webserver.Listen();
                 }
 
                 if (syncTaskRunner != null && AppSettings.Default.ServiceSettings.LiveSyncActivated)
                 {
-                // After Pause the runner is resumed through Start, not a separate resume call.
-                syncTaskRunner.Start();
+                    // After Pause the runner is resumed through Start, not a separate resume call.
+                    syncTaskRunner.Start();
                 }
             }
             
